@@ -69,7 +69,7 @@ public static class LocalizationManager
 		return localizedText;
 	}
 
-	public static string GetLocalizedText(string key, int mode)
+	public static string GetLocalizedText(string key, int mode = 0)
 	{
 		string result = missingTextString;
 		if (localizedText.ContainsKey(key))
