@@ -423,7 +423,7 @@ public class Game : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, ID
 		PlayerPrefs.SetInt("myscore", my_score); PlayerPrefs.SetInt("botscore", bot_score);
 		if (number_of_player == 4)
 		{
-			PlayerPrefs.SetInt("botscore2", bot2_score); PlayerPrefs.SetInt("botscore3", bot3_score);
+			PlayerPrefs.SetInt("bot2score", bot2_score); PlayerPrefs.SetInt("bot3score", bot3_score);
 		}
 	}
 
@@ -599,7 +599,7 @@ public class Game : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, ID
 				dominoesCreator.continue_game();
 				yield break;
 			} else {
-				if (isTurn && !isThereMove() && isThereMove_bot() && my_number_dominoes != 0 && dominoesCreator.remaining_count == 0) {
+				if (isTurn && !isThereMove() && all_bots_moves_check() && my_number_dominoes != 0 && dominoesCreator.remaining_count == 0) {
 					panel.SetActive(true);
 					StartCoroutine(show_text_a_while(player_pass_text.gameObject));
 					isTurn = !isTurn;
@@ -623,7 +623,7 @@ public class Game : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, ID
 				dominoesCreator.continue_game();
 				yield break;
 			} else {
-					if (isTurn && !isThereMove() && isThereMove_bot() && my_number_dominoes != 0) {
+					if (isTurn && !isThereMove() && all_bots_moves_check() && my_number_dominoes != 0) {
 						panel.SetActive(true);
 						StartCoroutine(show_text_a_while(player_pass_text.gameObject));
 						isTurn = !isTurn;
@@ -650,7 +650,7 @@ public class Game : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, ID
 				yield break;
 			} else {
 				if (dominoesCreator.remaining_count == 0) {
-					if (isTurn && !isThereMove() && isThereMove_bot() && dominoesCreator.remaining_count == 0) {
+					if (isTurn && !isThereMove() && all_bots_moves_check() && dominoesCreator.remaining_count == 0) {
 						panel.SetActive(true);
 						StartCoroutine(show_text_a_while(player_pass_text.gameObject));
 						isTurn = !isTurn;
