@@ -44,7 +44,7 @@ static class Program
             {
                 run(words);
             }
-            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is InvalidOperationException)
             {
                 Console.WriteLine("? " + e.Message);
                 continue;
@@ -66,7 +66,11 @@ static class Program
         if (w[0] == "tap")
             TouchInput.Tap(target(w, 1));
         else if (w[0] == "drag" && w[3] == "to")
-            TouchInput.Drag(target(w, 1), target(w, 4));
+        {
+            // a place shows only once the tile is lifted; where it does not, the finger comes back to where it began
+            Vector2 from = target(w, 1);
+            TouchInput.Drag(from, () => w[4] != "area" || places().Any(p => p.name == w[5]) ? target(w, 4) : from);
+        }
         else if (w[0] == "wait")
             for (float end = Engine.time + float.Parse(w[1], CultureInfo.InvariantCulture); Engine.time < end;)
             {

@@ -33,8 +33,10 @@ namespace UnityEngine.EventSystems
             hover(null, data);
         }
 
-        // A finger put down at from, moved in a few steps (a frame each) and lifted at to.
-        public static void Drag(Vector2 from, Vector2 to)
+        public static void Drag(Vector2 from, Vector2 to) => Drag(from, () => to);
+
+        // A finger put down at from, moved in a few steps (a frame each) and lifted at to, which it follows if it moves.
+        public static void Drag(Vector2 from, Func<Vector2> to)
         {
             PointerEventData data = press(from);
             data.pointerDrag = handler<IDragHandler>(entered.FirstOrDefault());
@@ -43,7 +45,7 @@ namespace UnityEngine.EventSystems
                 send<IBeginDragHandler>(data.pointerDrag, h => h.OnBeginDrag(data));
                 for (int i = 1; i <= drag_steps; i++)
                 {
-                    move(from + (to - from) * ((float)i / drag_steps), data);
+                    move(from + (to() - from) * ((float)i / drag_steps), data);
                     send<IDragHandler>(data.pointerDrag, h => h.OnDrag(data));
                     Engine.Frame();
                 }
