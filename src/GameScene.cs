@@ -104,8 +104,7 @@ public static class GameScene
 
     static GameObject bot_hand(string name, Transform parent, float x)
     {
-        GameObject hand = create(name, parent, x, 880, 360, 100);
-        hand.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
+        GameObject hand = create(name, parent, x, 880, 360, 264);
         hand.AddComponent<HorizontalLayoutGroup>();
         hand.AddComponent<CanvasGroup>().blocksRaycasts = false;
         return hand;

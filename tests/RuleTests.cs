@@ -188,7 +188,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void A_bot_that_cannot_move_with_no_boneyard_passes_to_the_next()
+    public void A_side_that_cannot_move_with_no_boneyard_passes_to_the_next()
     {
         Game g = Play.start(2, "number_of_players", 4, "isBlock", 1);
         Play.drag(Play.tiles(g.hand)[0].gameObject, g.transform.position, false);
@@ -203,5 +203,12 @@ public class RuleTests
         }
         Assert.True(shown);
         Assert.Equal(new[] { 7, 6, 6 }, new[] { g.bot_hand, g.bot_hand2, g.bot_hand3 }.Select(h => Play.tiles(h).Count));
+        // back to you, who cannot move while only a later bot can: you pass too
+        v = Enumerable.Range(0, 7).First(n => !g.numbers.Contains(n));
+        Play.set_tiles(g.dominoesCreator.myHand_dominoes, g.dominoesCreator.my_numbers, v, v);
+        Play.set_tiles(g.bot.dominoes1, g.bot.numbers1, v, v);
+        shown = false;
+        Engine.Run(60, () => shown |= g.player_pass_text.gameObject.activeSelf);
+        Assert.True(shown);
     }
 }
