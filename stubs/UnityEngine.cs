@@ -135,7 +135,7 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta = new Vector2(100f, 100f);
-        public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
+        public Rect rect => new Rect(sizeDelta.x, sizeDelta.y);
     }
 
     public struct Vector2
@@ -179,8 +179,8 @@ namespace UnityEngine
 
     public struct Rect
     {
-        public float x, y, width, height;
-        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public float width, height;
+        public Rect(float width, float height) { this.width = width; this.height = height; }
     }
 
     public static class Mathf
