@@ -57,9 +57,8 @@ public class DominoesCreator : MonoBehaviour
         if (!game.isTurn || remaining_count == 0)
             return;
         draw(-1);
-        if (game.isThereMove())
-            game.change_hand_alpha(true, 0);
-        else if (remaining_count == 0)
+        game.change_hand_alpha(true, 0);
+        if (!game.isThereMove() && remaining_count == 0)
             game.change_turn(false);
     }
 

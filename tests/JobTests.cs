@@ -117,6 +117,7 @@ public class JobTests
         Play.tap(g.take_domino_button.gameObject);
         Assert.Equal(7, Play.tiles(g.hand).Count);
         Assert.Equal(13, g.dominoesCreator.remaining_count);
+        Assert.All(Play.tiles(g.hand), d => Assert.Equal(Play.fits(g, d) ? 1f : 0.5f, d.GetComponent<Image>().alpha));
     }
 
     [Fact]
