@@ -98,7 +98,9 @@ public class DominoesCreator : MonoBehaviour
 
     public void continue_game()
     {
-        if (game.isFinished)
+        // the round's points may have brought a score to win_score (Game.round_game_finished's first check)
+        bool reached = game.my_score >= game.winning_score || game.bot_score >= game.winning_score || (game.number_of_player == 4 && (game.bot2_score >= game.winning_score || game.bot3_score >= game.winning_score));
+        if (game.isFinished || (reached && PlayerPrefs.GetInt("tutorial", 0) == 0))
         {
             PlayerPrefs.SetInt("isContinued", 0);
             SceneManager.LoadScene("Menu");

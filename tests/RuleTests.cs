@@ -128,12 +128,15 @@ public class RuleTests
     }
 
     [Theory]
-    [InlineData(0, false, "Game", 1, 0, 0)]
-    [InlineData(3, false, "Game", 1, 1, 2)]
-    [InlineData(1, true, "Menu", 0, 0, 0)]
-    public void Continuing_sets_who_moves_next_or_ends_the_game(int round_winner, bool finished, string scene, int continued, int isTurn, int which_bot)
+    [InlineData(0, false, 0, 0, "Game", 1, 0, 0)]
+    [InlineData(3, false, 0, 0, "Game", 1, 1, 2)]
+    [InlineData(1, true, 0, 0, "Menu", 0, 0, 0)]
+    [InlineData(1, false, 50, 0, "Menu", 0, 0, 0)]
+    [InlineData(1, false, 50, 1, "Game", 1, 1, 0)]
+    public void Continuing_sets_who_moves_next_or_ends_the_game(int round_winner, bool finished, int bot_score, int tutorial, string scene, int continued, int isTurn, int which_bot)
     {
-        Game g = Play.start(1);
+        Game g = Play.start(1, "tutorial", tutorial);
+        g.bot_score = bot_score;
         PlayerPrefs.SetInt("round_winner", round_winner);
         g.isFinished = finished;
         g.dominoesCreator.continue_game();
