@@ -67,9 +67,8 @@ static class Program
             TouchInput.Tap(target(w, 1));
         else if (w[0] == "drag" && w[3] == "to")
         {
-            // a place shows only once the tile is lifted; where it does not, the finger comes back to where it began
             Vector2 from = target(w, 1);
-            TouchInput.Drag(from, () => w[4] != "area" || places().Any(p => p.name == w[5]) ? target(w, 4) : from);
+            TouchInput.Drag(from, drag_target(w, from));
         }
         else if (w[0] == "wait")
             for (float end = Engine.time + float.Parse(w[1], CultureInfo.InvariantCulture); Engine.time < end;)
@@ -93,6 +92,24 @@ static class Program
             case "menu": return GameObject.Find("menu_button").transform.position;
             default: return new Vector2(float.Parse(w[i], CultureInfo.InvariantCulture), float.Parse(w[i + 1], CultureInfo.InvariantCulture));
         }
+    }
+
+    // A drag's target, read before the finger goes down. hand M: the tile shown there, which the finger follows as the hand
+    // moves under it; area NAME: the place shows only once the tile is lifted; where it does not, the finger comes back.
+    static Func<Vector2> drag_target(string[] w, Vector2 from)
+    {
+        if (w[4] == "area")
+        {
+            string name = w[5];
+            return () => places().Any(p => p.name == name) ? target(w, 4) : from;
+        }
+        if (w[4] != "hand")
+        {
+            Vector2 point = target(w, 4);
+            return () => point;
+        }
+        Transform tile = hand_tiles()[int.Parse(w[5])].transform;
+        return () => tile.position;
     }
 
     static List<Domino> hand_tiles() => tiles(game.hand.transform);
