@@ -18,6 +18,11 @@ static class Program
         foreach (string arg in args)
         {
             string[] pair = arg.Split('=', 2);
+            if (pair.Length < 2)
+            {
+                Console.WriteLine("? " + arg + ": a setting is key=value");
+                continue;
+            }
             if (pair[0] == "seed")
                 UnityEngine.Random.InitState(int.Parse(pair[1]));
             else if (pair[0] == "lang")

@@ -60,7 +60,7 @@ public class Game : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, ID
 	private void Awake() {
 		isHold = false;
 		if (PlayerPrefs.GetInt("isContinued", 0) == 1) {
-			GoogleAnalyticsV3.instance.LogEvent("Round", "START: " + PlayerPrefs.GetString("game_name", "Muggins") + " " + PlayerPrefs.GetString("hardness_text", "MEDIUM"), "P_score: " + my_score.ToString() + " B_Score: " + bot_score.ToString(), 1);
+			GoogleAnalyticsV3.instance.LogEvent("Round", "START: " + PlayerPrefs.GetString("game_name", "Muggins") + " " + PlayerPrefs.GetString("hardness_text", "MEDIUM"), "P_score: " + PlayerPrefs.GetInt("myscore", 0).ToString() + " B_Score: " + PlayerPrefs.GetInt("botscore", 0).ToString(), 1);
 			if (PlayerPrefs.GetInt("isTurn", 0) == 0) {
 				isTurn = true;
 			}
@@ -359,7 +359,7 @@ public class Game : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, ID
         List<int> list = new List<int>();
         list.Add(my_number_dominoes); list.Add(bot_number_dominoes); list.Add(bot_number_dominoes2); list.Add(bot_number_dominoes3);
 		List<int> temp_numbers = list.ToList();
-		int temp_min = temp_numbers.Min();
+		int temp_min = temp_numbers.Where(n => n >= 0).Min();
 		if (temp_min != 0) {
 			list = new List<int>();
 			list.Add(last_my_score); list.Add(last_bot_score); list.Add(last_bot2_score); list.Add(last_bot3_score);
@@ -1412,7 +1412,7 @@ public class Game : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, ID
 		gc.isVertical = true;
 		gc.isDouble_center = true;
 		gc.isSpinner = true;
-		game_center.transform.SetPositionAndRotation(zoom.transform.parent.position, new Quaternion(0f, 0f, 0f, 0f));
+		game_center.transform.SetPositionAndRotation(zoom.transform.parent.position, Quaternion.identity);
 		game_center.transform.SetParent(zoom.transform);
 		game_center.GetComponent<RectTransform>().localScale = gameCenter_list[0].temp_d.GetComponent<RectTransform>().localScale;
 		game_center.GetComponent<RectTransform>().sizeDelta = gameCenter_list[0].temp_d.GetComponent<RectTransform>().sizeDelta;

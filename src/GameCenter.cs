@@ -351,7 +351,7 @@ public class GameCenter : MonoBehaviour
             }
             change_vertical = false;
         }
-        gameCenter_go.transform.SetPositionAndRotation(this.going_vector_pos, new Quaternion(0f, 0f, 0f, 0f));
+        gameCenter_go.transform.SetPositionAndRotation(this.going_vector_pos, Quaternion.identity);
         gameCenter_go.transform.SetParent(transform.parent);
         gameCenter_go.transform.localPosition = this.going_vector_pos;
         gameCenter_go.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
@@ -1023,7 +1023,7 @@ public class GameCenter : MonoBehaviour
                         this.change_alignment = true;
                     }
                     this.change_vertical = true;
-                    change_direction(Direction.LEFT, Direction.LEFT, value_left);
+                    change_direction(Direction.LEFT, Direction.RIGHT, value_left);
                 }
             }
             else if (direct == Direction.UP)

@@ -52,7 +52,7 @@ public static class LocalizationManager
 
 		try
 		{
-			WWW webRequest = new WWW(filePath);
+			using WWW webRequest = new WWW(filePath);
 			while (!webRequest.isDone) { }
 
 			LocalizationData loadedData = JsonUtility.FromJson<LocalizationData>(webRequest.text);

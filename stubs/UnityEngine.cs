@@ -167,6 +167,7 @@ namespace UnityEngine
     {
         public float x, y, z, w;
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        public static readonly Quaternion identity = new Quaternion(0f, 0f, 0f, 1f);
     }
 
     public struct Color
@@ -256,11 +257,12 @@ namespace UnityEngine
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, new JsonSerializerOptions { IncludeFields = true });
     }
 
-    public class WWW
+    public class WWW : IDisposable
     {
         public readonly string text;
         public bool isDone => true;
         public WWW(string url) { text = File.Exists(url) ? File.ReadAllText(url) : ""; }
+        public void Dispose() { }
     }
 
     public class AudioClip : Object { }
