@@ -246,11 +246,11 @@ public class Draggable : MonoBehaviour, IPointerClickHandler, IBeginDragHandler,
     bool check_in()
     {
         Vector3 mouse_pos = Input.mousePosition;
-        Vector3 pos_ofertainer = parent_to_return_to.position;
+        Vector3 pos_of_container = parent_to_return_to.position;
         float width = parent_to_return_to.GetComponent<RectTransform>().rect.width / 2;
         float height = parent_to_return_to.GetComponent<RectTransform>().rect.height / 2;
-        if (mouse_pos.x > pos_ofertainer.x - width && mouse_pos.x < pos_ofertainer.x + width &&
-            mouse_pos.y > pos_ofertainer.y - height && mouse_pos.y < pos_ofertainer.y + height)
+        if (mouse_pos.x > pos_of_container.x - width && mouse_pos.x < pos_of_container.x + width &&
+            mouse_pos.y > pos_of_container.y - height && mouse_pos.y < pos_of_container.y + height)
         {
             return true;
         }

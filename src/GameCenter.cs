@@ -213,7 +213,7 @@ public class GameCenter : MonoBehaviour
                 d.GetComponent<LayoutElement>().enabled = false;
             }
 
-            create_new_game_canter(d);
+            create_new_game_center(d);
 
             if (!game.isRearrange)
             {
@@ -306,7 +306,7 @@ public class GameCenter : MonoBehaviour
         game.isLocked = false;
     }
 
-    private void create_new_game_canter(Draggable d)
+    private void create_new_game_center(Draggable d)
     {
         if (game.cards_on_table_number == 1)
         {
@@ -756,9 +756,9 @@ public class GameCenter : MonoBehaviour
         }
     }
 
-    private void right_move(Transform trans, Vector3 v3, float time, bool isBool)
+    private void right_move(Transform trans, Vector3 v3, float time, bool snapping)
     {
-        trans.DOLocalMove(v3, time, isBool);
+        trans.DOLocalMove(v3, time, snapping);
     }
 
     public bool get_change()
