@@ -319,12 +319,9 @@ public class Draggable : MonoBehaviour, IPointerClickHandler, IBeginDragHandler,
 
         if (oldSiblingIndex != newSiblingIndex)
         {
-            float width = preferredWidth;
-            float height = preferredHeight;
-
             LayoutElement le = placeholder.GetComponent<LayoutElement>();
-            le.preferredWidth = width / 1.9f;
-            le.DOPreferredSize(new Vector2(width, height), 0.3f);
+            le.preferredWidth = preferredWidth / 1.9f;
+            le.DOPreferredSize(new Vector2(preferredWidth, preferredHeight), 0.3f);
         }
 
         placeholder.transform.SetSiblingIndex(newSiblingIndex);

@@ -1100,7 +1100,7 @@ public class Game : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, ID
 						float d1 = transform.x - mouse_pos.x;
 						float d2 = transform.y - mouse_pos.y;
 						float distance = d1 * d1 + d2 * d2;
-						distance = (float)Mathf.Sqrt(distance);
+						distance = Mathf.Sqrt(distance);
 						if (PlayerPrefs.GetInt("tutorial", 0) == 1) {
 							if ((cards_on_table_number == 6 && gc.GetComponent<GameCenter>().which_direct_put == GameCenter.Direction.UP) && gc.center_list[j].activeSelf) {
 								light_on_center = gc.center_list[j];
@@ -1404,7 +1404,7 @@ public class Game : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, ID
 		//SET DIRECTION
 		//SHOW ONLY ONE AREA IN THAT DIRECTION
 		//DROP ALL OTHER DOM TO THAT CENTER
-		GameObject game_center = Instantiate(gameCenterPrefab) as GameObject;
+		GameObject game_center = Instantiate(gameCenterPrefab);
 		GameCenter gc = game_center.GetComponent<GameCenter>();
 		gc.zoom = zoom.gameObject;
 		gc.direct = GameCenter.Direction.CENTER;

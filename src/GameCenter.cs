@@ -313,7 +313,7 @@ public class GameCenter : MonoBehaviour
             return;
         }
 
-        var gameCenter_go = Instantiate(gameCenterPrefab) as GameObject;
+        var gameCenter_go = Instantiate(gameCenterPrefab);
         GameCenter gameCenter_comp = gameCenter_go.GetComponent<GameCenter>();
         gameCenter_comp.zoom = this.transform.parent.gameObject;
         gameCenter_comp.direct = last_direct;
